@@ -1,0 +1,26 @@
+using System.DirectoryServices.Protocols;
+using LdapSynchronizationEngine;
+using Xunit;
+
+// Every test shares Engine.Instance and its config, so none runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LdapSynchronizationEngine.Tests
+{
+    /// <summary>
+    /// The values that stubs/ldap/start.sh and its seed give the directory stand-in.
+    /// </summary>
+    internal static class DirectoryStandIn
+    {
+        public const string Host = "127.0.0.1";
+        public const int Port = 3890;
+        public const string Login = "cn=admin,dc=example,dc=org";
+        public const string Password = "secret";
+        public const string BaseDn = "dc=example,dc=org";
+
+        public static void Connect()
+        {
+            Engine.Instance.SetLdapConnectionParams(Host, Port, Login, Password, AuthType.Basic, false, false, BaseDn);
+        }
+    }
+}
