@@ -6,6 +6,8 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Xml.Serialization;
+using NorvinixServices;
+using NorvinixServices.Model;
 
 namespace LdapSynchronizationEngine
 {
@@ -114,6 +116,106 @@ namespace LdapSynchronizationEngine
                     SearchScope.Subtree, attributes.Length > 0 ? attributes : null));
                 return response.Entries.Cast<SearchResultEntry>().ToList();
             }
+        }
+
+        #endregion
+
+        #region Norvinix
+
+        /// <summary>
+        /// Logs in with these values, through the proxy when one is given; a failure throws and
+        /// nothing is stored.
+        /// </summary>
+        public void SetNorvinixConnectionParams(string server, string login, string password,
+            NorvinixProxySettings proxySettings)
+        {
+            CreateNorvinixClient(server, login, password, proxySettings);
+
+            Config.NorvinixServer = server;
+            Config.NorvinixLogin = login;
+            Config.NorvinixPassword = password;
+            Config.NorvinixProxySettings = proxySettings;
+        }
+
+        public IEnumerable<RecipientGroup> GetAllNorvinixGroups()
+        {
+            return CreateNorvinixClient().GetRecipientGroups();
+        }
+
+        public RecipientGroup AddNorvinixGroup(string name, bool isUsbAttack)
+        {
+            return CreateNorvinixClient().AddRecipientGroup(name, isUsbAttack);
+        }
+
+        public void DeleteNorvinixGroup(RecipientGroup group)
+        {
+            CreateNorvinixClient().DeleteRecipientGroup(group);
+        }
+
+        /// <summary>
+        /// A client logged in on the stored connection.
+        /// </summary>
+        private NorvinixServiceClient CreateNorvinixClient()
+        {
+            return CreateNorvinixClient(Config.NorvinixServer, Config.NorvinixLogin, Config.NorvinixPassword,
+                Config.NorvinixProxySettings);
+        }
+
+        private static NorvinixServiceClient CreateNorvinixClient(string server, string login, string password,
+            NorvinixProxySettings proxySettings)
+        {
+            WebProxy proxy = null;
+            if (proxySettings != null)
+            {
+                proxy = new WebProxy(proxySettings.Host, proxySettings.Port)
+                {
+                    Credentials = new NetworkCredential(proxySettings.Login, proxySettings.Password)
+                };
+            }
+            var client = new NorvinixServiceClient(server, login, password, proxy);
+            client.Login();
+            return client;
+        }
+
+        #endregion
+
+        #region Synchronization
+
+        /// <summary>
+        /// For each relation, the users that its filter finds become the recipients of its Norvinix
+        /// group, replacing those it had; a group that does not exist yet is created. Returns how
+        /// many users each group got.
+        /// </summary>
+        public Dictionary<string, int> Synchronize()
+        {
+            var client = CreateNorvinixClient();
+            var report = new Dictionary<string, int>();
+            foreach (var relation in Config.NorvinixLdapRelations)
+            {
+                var users = Search(relation.LdapFilter).Select(c => new LdapUser(c, Config.Mapping)).ToList();
+                var group = client.GetRecipientGroups().FirstOrDefault(c =>
+                                c.Name.Equals(relation.NorvinixGroupName, StringComparison.InvariantCultureIgnoreCase))
+                            ?? client.AddRecipientGroup(relation.NorvinixGroupName, false);
+                client.SetRecipients(group, users.Select(c => new Recipient
+                {
+                    Name = c.Name,
+                    FirstName = c.FirstName,
+                    LastName = c.LastName,
+                    Mail = c.Mail,
+                    Phone = c.ValidPhone,
+                    Location = c.Location,
+                    StaffType = c.StaffType,
+                    Description = c.Description,
+                    Link = c.Link,
+                    Language = c.Language,
+                    Division = c.Division,
+                    Gender = c.Gender,
+                    ObjectGuid = c.ObjectGuid,
+                    DistinguishedName = c.DistinguishedName
+                }));
+                report[relation.NorvinixGroupName] = users.Count;
+            }
+            return report;
         }
 
         #endregion

@@ -18,6 +18,10 @@ namespace LdapSynchronizationEngine.Tests
         public const string Password = "secret";
         public const string BaseDn = "dc=example,dc=org";
 
+        // Built as PageLdapFilter builds it for one group, the DN's parentheses escaped.
+        public const string SalesFilter =
+            "(&(objectCategory=person)(objectClass=user)(memberOf=cn=Sales \\28EU\\29,ou=Groups,dc=example,dc=org))";
+
         public static void Connect()
         {
             Engine.Instance.SetLdapConnectionParams(Host, Port, Login, Password, AuthType.Basic, false, false, BaseDn);

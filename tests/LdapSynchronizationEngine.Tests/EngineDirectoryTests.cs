@@ -7,10 +7,6 @@ namespace LdapSynchronizationEngine.Tests
 {
     public class EngineDirectoryTests
     {
-        // Built as PageLdapFilter builds it for one group, the DN's parentheses escaped.
-        private const string SalesFilter =
-            "(&(objectCategory=person)(objectClass=user)(memberOf=cn=Sales \\28EU\\29,ou=Groups,dc=example,dc=org))";
-
         [Fact]
         public void ConnectionStoresItsValuesAndAWrongPasswordThrows()
         {
@@ -38,7 +34,7 @@ namespace LdapSynchronizationEngine.Tests
         public void GroupFilterFindsItsMembersAndAnUnmatchedFilterNobody()
         {
             DirectoryStandIn.Connect();
-            Assert.Equal(new[] { "Jones, Bob", "Smith, Alice" }, Engine.Instance.TestLdapFilter(SalesFilter).OrderBy(c => c));
+            Assert.Equal(new[] { "Jones, Bob", "Smith, Alice" }, Engine.Instance.TestLdapFilter(DirectoryStandIn.SalesFilter).OrderBy(c => c));
             Assert.Empty(Engine.Instance.TestLdapFilter("(&(objectClass=user)(sAMAccountName=nobody))"));
         }
 
@@ -46,7 +42,7 @@ namespace LdapSynchronizationEngine.Tests
         public void SavedConfigLoadsBack()
         {
             DirectoryStandIn.Connect();
-            Engine.Instance.SetRelations(new[] { new NorvinixLdapRelation { LdapFilterName = "Sales (EU)", LdapFilter = SalesFilter, NorvinixGroupName = "Sales" } });
+            Engine.Instance.SetRelations(new[] { new NorvinixLdapRelation { LdapFilterName = "Sales (EU)", LdapFilter = DirectoryStandIn.SalesFilter, NorvinixGroupName = "Sales" } });
             Engine.Instance.SeMapping(new LdapFieldsMapping { FullName = "cn", EmailAddress = "mail" });
             File.Delete(Engine.ConfigPath);
             Assert.Null(Engine.Instance.LoadConfig());
@@ -57,10 +53,10 @@ namespace LdapSynchronizationEngine.Tests
             Assert.Same(loaded, Engine.Instance.Config);
             Assert.Equal(DirectoryStandIn.Password, loaded.LdapPassword);
             Assert.Equal(AuthType.Basic, loaded.LdapAuthType);
-            Assert.Equal(SalesFilter, loaded.NorvinixLdapRelations.Single().LdapFilter);
+            Assert.Equal(DirectoryStandIn.SalesFilter, loaded.NorvinixLdapRelations.Single().LdapFilter);
             Assert.Equal("mail", loaded.Mapping.EmailAddress);
             var text = Engine.Instance.GetConfigurationText();
-            Assert.Contains("Sales (EU): " + SalesFilter + " -> Sales", text);
+            Assert.Contains("Sales (EU): " + DirectoryStandIn.SalesFilter + " -> Sales", text);
             Assert.DoesNotContain(DirectoryStandIn.Password, text);
         }
     }
