@@ -1,5 +1,7 @@
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using LdapSynchronizationEngine;
@@ -67,9 +69,27 @@ namespace ObleNia
             }
         }
 
+        /// <summary>
+        /// Saves the config and installs the synchronization service, through "runas" when not
+        /// running as administrator.
+        /// </summary>
         private void Wizard_OnFinish(object sender, EventArgs e)
         {
             Engine.Instance.SaveConfig();
+            var startInfo = new ProcessStartInfo(
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NorvinixLdapSynchronizationService.exe"), "--install");
+            if (!App.IsRunningAsAdministrator())
+            {
+                startInfo.UseShellExecute = true;
+                startInfo.Verb = "runas";
+            }
+            try
+            {
+                Process.Start(startInfo).WaitForExit();
+            }
+            catch (Win32Exception)
+            {
+            }
             Close();
         }
 

@@ -26,5 +26,19 @@ namespace LdapSynchronizationEngine.Tests
         {
             Engine.Instance.SetLdapConnectionParams(Host, Port, Login, Password, AuthType.Basic, false, false, BaseDn);
         }
+
+        /// <summary>
+        /// Connects both stand-ins and relates the Sales (EU) group to the Norvinix group.
+        /// </summary>
+        public static void RelateSales(string norvinixServer, string norvinixGroupName, LdapFieldsMapping mapping)
+        {
+            Connect();
+            Engine.Instance.SetNorvinixConnectionParams(norvinixServer, "operator", "secret", null);
+            Engine.Instance.SetRelations(new[]
+            {
+                new NorvinixLdapRelation { LdapFilterName = "Sales (EU)", LdapFilter = SalesFilter, NorvinixGroupName = norvinixGroupName }
+            });
+            Engine.Instance.SeMapping(mapping);
+        }
     }
 }

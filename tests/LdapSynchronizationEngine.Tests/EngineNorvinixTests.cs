@@ -35,7 +35,7 @@ namespace LdapSynchronizationEngine.Tests
         [Fact]
         public void SynchronizationFillsGroupWithMappedUsers()
         {
-            Connect(new LdapFieldsMapping
+            DirectoryStandIn.RelateSales(server, "Sales (EU)", new LdapFieldsMapping
             {
                 FullName = "cn", EmailAddress = "mail", PhoneNumber = "telephoneNumber", Gender = "gender", Location = "l"
             });
@@ -63,19 +63,8 @@ namespace LdapSynchronizationEngine.Tests
         [Fact]
         public void EmptyMappingIsRefused()
         {
-            Connect(new LdapFieldsMapping());
+            DirectoryStandIn.RelateSales(server, "Sales (EU)", new LdapFieldsMapping());
             Assert.Throws<ApplicationException>(() => Engine.Instance.Synchronize());
-        }
-
-        private void Connect(LdapFieldsMapping mapping)
-        {
-            DirectoryStandIn.Connect();
-            Engine.Instance.SetNorvinixConnectionParams(server, "operator", "secret", null);
-            Engine.Instance.SetRelations(new[]
-            {
-                new NorvinixLdapRelation { LdapFilterName = "Sales (EU)", LdapFilter = DirectoryStandIn.SalesFilter, NorvinixGroupName = "Sales (EU)" }
-            });
-            Engine.Instance.SeMapping(mapping);
         }
     }
 }
