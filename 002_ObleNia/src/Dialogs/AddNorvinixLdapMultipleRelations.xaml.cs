@@ -99,7 +99,7 @@ namespace ObleNia.Dialogs
         {
             result = new List<NorvinixLdapRelation>();
 
-            foreach (var group in ldapGroups.Items.Cast<LdapGroupWarpper>().ToArray().Where(c => c.IsChecked))
+            foreach (var group in groups.Where(c => c.IsChecked))
             {
                 // Matches user accounts whose memberOf holds the group's distinguished name. Both
                 // display names come from the directory group name.
@@ -122,7 +122,7 @@ namespace ObleNia.Dialogs
         private void ToggleButton_OnChecked(object sender, RoutedEventArgs e)
         {
             // OK stays enabled only while at least one group is checked.
-            okBtn.IsEnabled = ldapGroups.Items.Cast<LdapGroupWarpper>().ToArray().Any(c => c.IsChecked);
+            okBtn.IsEnabled = groups.Any(c => c.IsChecked);
         }
 
         private void GroupFilter_OnTextChanged(object sender, TextChangedEventArgs e)
