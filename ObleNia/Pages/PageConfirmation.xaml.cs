@@ -5,12 +5,12 @@ using System.Windows;
 namespace ObleNia.Pages
 {
     /// <summary>
-    /// Логика взаимодействия для PageСonfirmation.xaml
+    /// Логика взаимодействия для PageConfirmation.xaml
     /// </summary>
-    public partial class PageСonfirmation: UserControl
+    public partial class PageConfirmation: UserControl
     {
 
-        public PageСonfirmation()
+        public PageConfirmation()
         {
             InitializeComponent();
         }
