@@ -17,7 +17,7 @@ namespace ObleNia.Dialogs
     public partial class AddNorvinixLdapMultipleRelations : Window
     {
         private List<NorvinixLdapRelation> result;
-        private List<LdapGroupWarpper> groups;
+        private List<LdapGroupWrapper> groups;
 
         private AddNorvinixLdapMultipleRelations()
         {
@@ -40,14 +40,14 @@ namespace ObleNia.Dialogs
         {
             Spinner.AsyncExecute(() =>
             {
-                Application.Current.Dispatcher.Invoke(() => groups = new List<LdapGroupWarpper>());
+                Application.Current.Dispatcher.Invoke(() => groups = new List<LdapGroupWrapper>());
                 foreach (var groupItem in Engine.Instance.GetAllLdapGroups())
                 {
                     // Groups without a distinguished name are skipped, because the relation filter
                     // is built from it.
                     if (groupItem.DistinguishedName != null)
                     {
-                        Application.Current.Dispatcher.Invoke(() => groups.Add(new LdapGroupWarpper(groupItem)));
+                        Application.Current.Dispatcher.Invoke(() => groups.Add(new LdapGroupWrapper(groupItem)));
                     }
                 }
 
@@ -69,7 +69,7 @@ namespace ObleNia.Dialogs
             if(String.IsNullOrEmpty(groupFilter.Text))
                 return true;
             else
-                return ((item as LdapGroupWarpper).Name.IndexOf(groupFilter.Text, StringComparison.OrdinalIgnoreCase) >= 0);
+                return ((item as LdapGroupWrapper).Name.IndexOf(groupFilter.Text, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         /// <summary>
