@@ -227,7 +227,7 @@ namespace LdapSynchronizationEngine
             Config.NorvinixLdapRelations = relations.ToList();
         }
 
-        public void SeMapping(LdapFieldsMapping mapping)
+        public void SetMapping(LdapFieldsMapping mapping)
         {
             Config.Mapping = mapping;
         }

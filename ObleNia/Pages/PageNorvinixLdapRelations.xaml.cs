@@ -92,7 +92,7 @@ namespace ObleNia.Pages
       if (relations.Any())
       {
         Engine.Instance.SetRelations(relations.ToArray());
-        Engine.Instance.SeMapping(mapping);
+        Engine.Instance.SetMapping(mapping);
         return true;
       }
       return false;

@@ -38,7 +38,7 @@ namespace LdapSynchronizationEngine.Tests
             {
                 new NorvinixLdapRelation { LdapFilterName = "Sales (EU)", LdapFilter = SalesFilter, NorvinixGroupName = norvinixGroupName }
             });
-            Engine.Instance.SeMapping(mapping);
+            Engine.Instance.SetMapping(mapping);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace LdapSynchronizationEngine.Tests
         {
             DirectoryStandIn.Connect();
             Engine.Instance.SetRelations(new[] { new NorvinixLdapRelation { LdapFilterName = "Sales (EU)", LdapFilter = DirectoryStandIn.SalesFilter, NorvinixGroupName = "Sales" } });
-            Engine.Instance.SeMapping(new LdapFieldsMapping { FullName = "cn", EmailAddress = "mail" });
+            Engine.Instance.SetMapping(new LdapFieldsMapping { FullName = "cn", EmailAddress = "mail" });
             File.Delete(Engine.ConfigPath);
             Assert.Null(Engine.Instance.LoadConfig());
 
