@@ -108,7 +108,7 @@ namespace ObleNia.Pages
                                           norvinixLdapRelations.SelectedItems.Count > 0);
     }
 
-    private void AddNorvinixLdapMultyRelationsBtn_OnClick(object sender, RoutedEventArgs e)
+    private void AddNorvinixLdapMultipleRelationsBtn_OnClick(object sender, RoutedEventArgs e)
     {
       var relations = AddNorvinixLdapMultipleRelations.ShowDialog(Window.GetWindow(this));
       if (relations != null)
