@@ -121,7 +121,7 @@ namespace ObleNia.Pages
           System.DirectoryServices.Protocols.AuthType.Anonymous;
         // Everything the engine needs is copied into locals on the UI thread first, so the engine
         // call below never touches controls.
-        Application.Current.Dispatcher.Invoke(new System.Action(() =>
+        Application.Current.Dispatcher.Invoke(() =>
         {
           host = serverTextBox.Text;
           login = loginTextBox.Text;
@@ -131,18 +131,18 @@ namespace ObleNia.Pages
           useSsl = sslCheckBox.IsChecked == true;
           useGlobalCatalog = globalCatalogCheckBox.IsChecked == true;
           authType = (System.DirectoryServices.Protocols.AuthType)cbxAuthType.SelectedItem;
-        }));
+        });
         Engine.Instance.SetLdapConnectionParams(host, port, login, password, authType, useSsl,
           useGlobalCatalog, baseDn);
         return true;
       }
       catch (Exception e)
       {
-        Application.Current.Dispatcher.Invoke(new System.Action(() =>
+        Application.Current.Dispatcher.Invoke(() =>
         {
           // An empty string is passed when Message is null.
           System.Windows.MessageBox.Show(e.Message ?? "", "Connection error", MessageBoxButton.OK, MessageBoxImage.Stop);
-        }));
+        });
         return false;
       }
     }
@@ -157,17 +157,17 @@ namespace ObleNia.Pages
       {
         if (ValidateAndSet())
         {
-          Application.Current.Dispatcher.Invoke(new System.Action(() =>
+          Application.Current.Dispatcher.Invoke(() =>
           {
             okImage.Visibility = Visibility.Visible;
-          }));
+          });
         }
         else
         {
-          Application.Current.Dispatcher.Invoke(new System.Action(() =>
+          Application.Current.Dispatcher.Invoke(() =>
           {
             okImage.Visibility = Visibility.Collapsed;
-          }));
+          });
         }
       });
     }

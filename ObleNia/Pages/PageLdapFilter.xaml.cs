@@ -126,18 +126,18 @@ namespace ObleNia.Pages
       filterNameResult = null;
 
       string filter = null;
-      Application.Current.Dispatcher.Invoke(new System.Action(() =>
+      Application.Current.Dispatcher.Invoke(() =>
       {
         filter = filterTextBox.Text;
-      }));
+      });
       if (string.IsNullOrWhiteSpace(filter))
       {
-        Application.Current.Dispatcher.Invoke(new System.Action(() =>
+        Application.Current.Dispatcher.Invoke(() =>
         {
           System.Windows.MessageBox.Show("Please select ldap group or manual write ldap filter", "ldap groups error",
             MessageBoxButton.OK,
             MessageBoxImage.Stop);
-        }));
+        });
         return false;
       }
       filterResult = filter;
@@ -150,17 +150,17 @@ namespace ObleNia.Pages
       Spinner.AsyncExecute(() =>
       {
         string filter = null;
-        Application.Current.Dispatcher.Invoke(new System.Action(() =>
+        Application.Current.Dispatcher.Invoke(() =>
         {
           filter = filterTextBox.Text;
-        }));
+        });
         // Runs on the worker thread, and an empty result is shown as "No users found".
         var names = Engine.Instance.TestLdapFilter(filter);
         var data = names.Any() ? string.Join("\n", names) : "No users found";
-        Application.Current.Dispatcher.Invoke(new System.Action(() =>
+        Application.Current.Dispatcher.Invoke(() =>
         {
           System.Windows.MessageBox.Show(data, "Test data", MessageBoxButton.OK, MessageBoxImage.Warning);
-        }));
+        });
       });
     }
 
@@ -170,22 +170,20 @@ namespace ObleNia.Pages
     /// </summary>
     private void LoadGroups()
     {
-      Application.Current.Dispatcher.Invoke(new System.Action(() =>
+      Application.Current.Dispatcher.Invoke(() =>
       {
         ldapGroups.Items.Clear();
-      }));
-      using (var groups = Engine.Instance.GetAllLdapGroups().GetEnumerator())
-        while (groups.MoveNext())
+      });
+      foreach (LdapGroup groupItem in Engine.Instance.GetAllLdapGroups())
+      {
+        if (groupItem.DistinguishedName != null)
         {
-          LdapGroup groupItem = groups.Current;
-          if (groupItem.DistinguishedName != null)
+          Application.Current.Dispatcher.Invoke(() =>
           {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
-            {
-              ldapGroups.Items.Add(groupItem);
-            }));
-          }
+            ldapGroups.Items.Add(groupItem);
+          });
         }
+      }
     }
 
     public void Refresh(bool showSpinner)
