@@ -87,7 +87,7 @@ namespace ObleNia.Pages
     /// "(|(&amp;...(memberOf=A))(&amp;...(memberOf=B)))", with names joined by commas. Clearing the
     /// selection empties the text, which sets the name to "Custom filter".
     /// </summary>
-    private void NorvinixGroups_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void LdapGroups_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       if (ldapGroups.SelectedItems != null && ldapGroups.SelectedItems.Count > 0)
       {
